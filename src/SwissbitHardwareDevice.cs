@@ -41,7 +41,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit
 
         public override string ToString()
         {
-            return $"{Path.GetPathRoot(StatusFilePath)}: {base.ToString()}";
+            return $"{Path.GetDirectoryName(StatusFilePath)}: {base.ToString()}";
         }
 
         /// <summary>
