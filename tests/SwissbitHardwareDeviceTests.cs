@@ -1,0 +1,75 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Tests
+{
+    public class SwissbitHardwareDeviceTests
+    {
+        [Fact]
+        public void GetStatusReadsTheStatusFile()
+        {
+            var path = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllBytes(path, SwissbitStatusTests.BuildBlock());
+                Assert.Equal($"{SwissbitStatusTests.Serial}: Decommissioned (uSD)", SwissbitHardwareDevice.GetStatus(path).ToString());
+
+                File.WriteAllBytes(path, SwissbitStatusTests.BuildBlock().Take(40).ToArray());
+                Assert.Equal(SwissbitStatusTests.BuildBlock().Take(40).Concat(new byte[472]), SwissbitHardwareDevice.ReadStatusFile(path));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+
+            Assert.Throws<FileNotFoundException>(() => SwissbitHardwareDevice.GetStatus(path));
+        }
+
+        [Fact]
+        public void GetLocalSecuritySystemsFindsAMountedModule()
+        {
+            var module = Directory.CreateTempSubdirectory().FullName;
+            var infoOnly = Directory.CreateTempSubdirectory().FullName;
+            var moduleMount = Directory.CreateTempSubdirectory().FullName;
+            var infoOnlyMount = Directory.CreateTempSubdirectory().FullName;
+            File.WriteAllBytes(Path.Combine(module, "TSE_INFO.DAT"), SwissbitStatusTests.BuildBlock());
+            File.WriteAllBytes(Path.Combine(module, "TSE_COMM.DAT"), new byte[0]);
+            File.WriteAllBytes(Path.Combine(infoOnly, "TSE_INFO.DAT"), SwissbitStatusTests.BuildBlock());
+            try
+            {
+                Run("mount", "--bind", module, moduleMount);
+                Run("mount", "--bind", infoOnly, infoOnlyMount);
+
+                var devices = SwissbitHardwareDevice.GetLocalSecuritySystems()
+                                                    .Where(d => d.StatusFilePath.StartsWith(moduleMount) || d.StatusFilePath.StartsWith(infoOnlyMount))
+                                                    .ToList();
+
+                var device = Assert.Single(devices);
+                Assert.Equal(Path.Combine(moduleMount, "TSE_INFO.DAT"), device.StatusFilePath);
+                Assert.Equal(Path.Combine(moduleMount, "TSE_COMM.DAT"), device.CommunicationFilePath);
+                Assert.Equal(SwissbitStatusTests.Serial, device.TseSerial);
+                Assert.StartsWith($"{moduleMount}: ", device.ToString());
+            }
+            finally
+            {
+                Run("umount", moduleMount);
+                Run("umount", infoOnlyMount);
+                foreach (var folder in new[] { module, infoOnly, moduleMount, infoOnlyMount })
+                {
+                    Directory.Delete(folder, true);
+                }
+            }
+        }
+
+        private static void Run(string command, params string[] arguments)
+        {
+            using (var process = Process.Start(new ProcessStartInfo(command, arguments)))
+            {
+                process.WaitForExit();
+            }
+        }
+    }
+}
