@@ -11,14 +11,15 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Tests
         [Fact]
         public void GetStatusReadsTheStatusFile()
         {
+            var block = SwissbitStatusTests.BuildBlock();
             var path = Path.GetTempFileName();
             try
             {
-                File.WriteAllBytes(path, SwissbitStatusTests.BuildBlock());
+                File.WriteAllBytes(path, block);
                 Assert.Equal($"{SwissbitStatusTests.Serial}: Decommissioned (uSD)", SwissbitHardwareDevice.GetStatus(path).ToString());
 
-                File.WriteAllBytes(path, SwissbitStatusTests.BuildBlock().Take(40).ToArray());
-                Assert.Equal(SwissbitStatusTests.BuildBlock().Take(40).Concat(new byte[472]), SwissbitHardwareDevice.ReadStatusFile(path));
+                File.WriteAllBytes(path, block.Take(40).ToArray());
+                Assert.Equal(block.Take(40).Concat(new byte[472]), SwissbitHardwareDevice.ReadStatusFile(path));
             }
             finally
             {
