@@ -32,13 +32,14 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Tests
         [Fact]
         public void GetLocalSecuritySystemsFindsAMountedModule()
         {
+            var block = SwissbitStatusTests.BuildBlock();
             var module = Directory.CreateTempSubdirectory().FullName;
             var infoOnly = Directory.CreateTempSubdirectory().FullName;
             var moduleMount = Directory.CreateTempSubdirectory().FullName;
             var infoOnlyMount = Directory.CreateTempSubdirectory().FullName;
-            File.WriteAllBytes(Path.Combine(module, "TSE_INFO.DAT"), SwissbitStatusTests.BuildBlock());
+            File.WriteAllBytes(Path.Combine(module, "TSE_INFO.DAT"), block);
             File.WriteAllBytes(Path.Combine(module, "TSE_COMM.DAT"), new byte[0]);
-            File.WriteAllBytes(Path.Combine(infoOnly, "TSE_INFO.DAT"), SwissbitStatusTests.BuildBlock());
+            File.WriteAllBytes(Path.Combine(infoOnly, "TSE_INFO.DAT"), block);
             try
             {
                 Run("mount", "--bind", module, moduleMount);
