@@ -23,7 +23,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Tests
             new byte[] { 0, 0, 0, 0, 0, 1, 0x51, 0x80 }.CopyTo(block, 64);
             new byte[] { 0, 1, 2, 3, 0, 2, 0, 5 }.CopyTo(block, 80);
             Encoding.ASCII.GetBytes("uSD").CopyTo(block, 88);
-            new byte[] { 2, 0xAB, 0x01 }.CopyTo(block, 106);
+            new byte[] { 2, 0, 0xAB, 0x01 }.CopyTo(block, 106);
             Encoding.ASCII.GetBytes("KEYREF01").CopyTo(block, 212);
             Enumerable.Range(0, 32).Select(i => (byte) i).ToArray().CopyTo(block, 256);
             Encoding.ASCII.GetBytes("Stand-in module").CopyTo(block, 288);

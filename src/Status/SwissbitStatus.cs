@@ -99,7 +99,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Status
         public uint LastHeaderBlockIndex => GetIntFromByteArray(102, false);
 
         /// <summary>
-        /// The little-endian length is capped at 100, so the key never extends past byte 206.
+        /// The little-endian length is capped at 100, so the key never extends past byte 207.
         /// </summary>
         public ushort TsePublicKeyLength => GetShortFromByteArray(106) <= 100 ? GetShortFromByteArray(106) : (ushort) 100;
 
@@ -107,7 +107,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Status
         /// Trailing zero bytes are trimmed, so a key that genuinely ends in zero loses them, and an
         /// all-zero key gives an empty array.
         /// </summary>
-        public byte[] TsePublicKey => ByteArray.Skip(107)
+        public byte[] TsePublicKey => ByteArray.Skip(108)
                                                 .Take(TsePublicKeyLength)
                                                 .Reverse()
                                                 .SkipWhile(x => x == 0)
