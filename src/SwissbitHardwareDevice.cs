@@ -72,7 +72,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit
         /// </summary>
         public static byte[] ReadStatusFile(string statusFile)
         {
-            var stos = new byte[512];
+            var statusBytes = new byte[512];
 
             using (var statFile = new FileStream(statusFile,
                                                  FileMode.Open,
@@ -81,11 +81,11 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit
                                                  4096,
                                                  FileOptions.WriteThrough | FileFlagNoBuffering))
             {
-                statFile.Read(stos, 0, 512);
+                statFile.Read(statusBytes, 0, 512);
                 statFile.Flush();
             }
 
-            return stos;
+            return statusBytes;
         }
 
         public static SwissbitStatus GetStatus(string statusFile)
