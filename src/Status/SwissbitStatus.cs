@@ -82,13 +82,13 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Status
         /// Major comes from a big-endian short at 80, with minor and build at 82 and 83. Bytes 00
         /// 01 02 03 give 1.2.3.
         /// </summary>
-        public Version TseHardwareVersion => new Version(Convert.ToInt32(GetShortFromByteArray(80, false)),
-                                                         Convert.ToInt32(ByteArray.Skip(82).First()),
-                                                         Convert.ToInt32(ByteArray.Skip(83).First()));
+        public Version TseHardwareVersion => new Version(GetShortFromByteArray(80, false),
+                                                         ByteArray.Skip(82).First(),
+                                                         ByteArray.Skip(83).First());
 
-        public Version TseSoftwareVersion => new Version(Convert.ToInt32(GetShortFromByteArray(84, false)),
-                                                         Convert.ToInt32(ByteArray.Skip(86).First()),
-                                                         Convert.ToInt32(ByteArray.Skip(87).First()));
+        public Version TseSoftwareVersion => new Version(GetShortFromByteArray(84, false),
+                                                         ByteArray.Skip(86).First(),
+                                                         ByteArray.Skip(87).First());
 
         public string TseFormFactor => DecodeAscii(88, 4);
 
